@@ -30,6 +30,13 @@ namespace FontWeightConfig
 
             public FontWeight weight;
 
+            [DebuggerNonUserCode]
+            internal ClassificationWeightMapper(ThemeFontWeight.ViewWeightController @this, FontWeight weight)
+            {
+                this.@this = @this;
+                this.weight = weight;
+            }
+
             /// <summary>
             /// Maps one classification to its reweighted format, or to None when nothing needs to
             /// change; a null classification also yields None.
@@ -114,6 +121,11 @@ namespace FontWeightConfig
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public ThemeFontWeight.ViewWeightController @this;
 
+            public ApplyWeightCallback(ThemeFontWeight.ViewWeightController @this)
+            {
+                this.@this = @this;
+            }
+
             internal void Invoke()
             {
                 // The pending flag is cleared before the work is queued, so a request arriving
@@ -129,10 +141,39 @@ namespace FontWeightConfig
         [CompilationMapping(SourceConstructFlags.Closure)]
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
         [CompilerGenerated]
+        internal sealed class o
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public ThemeFontWeight.ViewWeightController @this;
+
+            public o(ThemeFontWeight.ViewWeightController @this)
+            {
+                this.@this = @this;
+            }
+
+            /// <summary>
+            /// The format map may only be touched on the UI thread, so the apply runs there.
+            /// </summary>
+            internal async Task Invoke()
+            {
+                await ThreadHelper.JoinableTaskFactory.SwitchToMainThreadAsync();
+                @this.apply();
+            }
+        }
+
+        [Serializable]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilerGenerated]
         internal sealed class ControllerRefreshCallback
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public ThemeFontWeight.ViewWeightController @this;
+
+            public ControllerRefreshCallback(ThemeFontWeight.ViewWeightController @this)
+            {
+                this.@this = @this;
+            }
 
             internal void Invoke()
             {
@@ -149,6 +190,11 @@ namespace FontWeightConfig
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public ThemeFontWeight.ViewWeightController @this;
 
+            public ThemeChangedHandler(ThemeFontWeight.ViewWeightController @this)
+            {
+                this.@this = @this;
+            }
+
             internal void Invoke(ThemeChangedEventArgs _arg1)
             {
                 @this.requestApply();
@@ -163,6 +209,11 @@ namespace FontWeightConfig
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public ThemeFontWeight.ViewWeightController @this;
+
+            public SettingsChangedHandler(ThemeFontWeight.ViewWeightController @this)
+            {
+                this.@this = @this;
+            }
 
             internal void Invoke(object _arg3, EventArgs _arg2)
             {
@@ -183,6 +234,11 @@ namespace FontWeightConfig
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public ThemeFontWeight.ViewWeightController @this;
+
+            public UnifiedSettingsChangedHandler(ThemeFontWeight.ViewWeightController @this)
+            {
+                this.@this = @this;
+            }
 
             internal void Invoke(SettingsUpdate _arg4)
             {
@@ -358,6 +414,26 @@ namespace FontWeightConfig
             {
                 this.Listener = listener;
                 this.view = view;
+            }
+
+            /// <summary>
+            /// Sets up one view: waits for the settings reader, then on the UI thread creates the
+            /// view's controller, disposes it when the view closes and requests the first apply.
+            /// </summary>
+            internal async Task Invoke()
+            {
+                ISettingsReader reader = await Listener.settingsService.GetReaderAsync();
+                await ThreadHelper.JoinableTaskFactory.SwitchToMainThreadAsync();
+                // A view closed while the reader was loading gets no controller.
+                if (view.IsClosed)
+                {
+                    return;
+                }
+
+                IClassificationFormatMap formatMap = Listener.formatMapService.GetClassificationFormatMap(view);
+                ThemeFontWeight.ViewWeightController controller = new ThemeFontWeight.ViewWeightController(view, reader, formatMap);
+                CommonExtensions.AddToObservable(Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new ViewClosedAttacher(view), new ViewClosedDetacher(view), ClosedEventHandlerFactory.Instance), new ControllerDisposer(controller));
+                controller.requestApply();
             }
         }
 

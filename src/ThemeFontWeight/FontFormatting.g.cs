@@ -14,6 +14,16 @@ namespace ThemeFontWeight
         internal FormatBaseline DefaultBaselineStore;
         internal Dictionary<IClassificationType, FormatBaseline> ClassificationBaselineStore;
         internal bool MissingClassificationReported;
+        /// <summary>
+        /// A new map's state starts from the map's default text properties, with no
+        /// classification seen yet.
+        /// </summary>
+        internal FormatMapState(IClassificationFormatMap map)
+        {
+            DefaultBaselineStore = new FormatBaseline(map.DefaultTextProperties, map.DefaultTextProperties);
+            ClassificationBaselineStore = new Dictionary<IClassificationType, FormatBaseline>();
+        }
+
         internal FormatBaseline BaselineDefault
         {
             [DebuggerNonUserCode]
@@ -54,6 +64,15 @@ namespace ThemeFontWeight
         internal TextFormattingRunProperties OriginalFormat;
         internal TextFormattingRunProperties EffectiveFormat;
         internal TextFormattingRunProperties AppliedFormat;
+        /// <summary>
+        /// Nothing is applied until the first pass records its result.
+        /// </summary>
+        internal FormatBaseline(TextFormattingRunProperties original, TextFormattingRunProperties effective)
+        {
+            OriginalFormat = original;
+            EffectiveFormat = effective;
+        }
+
         internal TextFormattingRunProperties Original
         {
             [DebuggerNonUserCode]

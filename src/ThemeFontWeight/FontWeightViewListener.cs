@@ -20,6 +20,16 @@ namespace ThemeFontWeight
         internal SettingsService settingsService;
         internal IClassificationFormatMapService formatMapService;
 
+        /// <summary>
+        /// Visual Studio creates the listener through MEF and hands it both services here.
+        /// </summary>
+        [ImportingConstructor]
+        public FontWeightViewListener(SettingsService settingsService, IClassificationFormatMapService formatMapService)
+        {
+            this.settingsService = settingsService;
+            this.formatMapService = formatMapService;
+        }
+
         void IWpfTextViewCreationListener.TextViewCreated(IWpfTextView view)
         {
             // The format map and view must be touched on the UI thread, so the listener checks

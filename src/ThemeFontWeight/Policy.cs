@@ -56,6 +56,17 @@ namespace ThemeFontWeight
     /// </summary>
     public static bool isValidWeight<a>(a weight) => System.Enum.IsDefined(typeof(EditorFontWeight), weight);
 
+    /// <summary>
+    /// A background counts as dark when its perceived brightness (ITU-R BT.601 weights) lies
+    /// below the middle of the 0 to 255 range.
+    /// </summary>
+    public static bool isDarkBackground(byte r, byte g, byte b) => (299 * r + 587 * g + 114 * b) / 1000 < 128;
+
+    /// <summary>
+    /// The dark-theme weight on a dark background, otherwise the light-theme weight.
+    /// </summary>
+    public static EditorFontWeight selectWeight(bool isDark, WeightSettings settings) => isDark ? settings.Dark : settings.Light;
+
     public static FSharpResult<EditorFontWeight, string> parseWeight(string value) {
       // TryFind returns the first pair whose name equals value; a null value matches nothing,
       // since every listed name is non-null.

@@ -9,6 +9,7 @@ using Microsoft.VisualStudio.Utilities.UnifiedSettings;
 using Scheduling;
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -30,6 +31,23 @@ namespace ThemeFontWeight
         internal ThemeChangedEventHandler themeChanged;
         internal EventHandler<EventArgs> mappingChanged;
         internal IDisposable settingsChanged;
+
+        internal ViewWeightController(IWpfTextView view, ISettingsReader reader, IClassificationFormatMap formatMap)
+        {
+            this.view = view;
+            this.reader = reader;
+            this.formatMap = formatMap;
+            dispatcher = view.VisualElement.Dispatcher;
+            state = FormatMapStates.states.GetValue(formatMap, new ConditionalWeakTable<IClassificationFormatMap, FormatMapState>.CreateValueCallback(FormatMapStates.FormatMapStateFactory.Invoke));
+            baselineDefault = state.BaselineDefault;
+            classificationBaselines = state.ClassificationBaselines;
+            // Theme, format mapping and either setting changing all lead to a new apply.
+            themeChanged = new ThemeChangedEventHandler(new FormatMapCache.ThemeChangedHandler(this).Invoke);
+            VSColorTheme.ThemeChanged += themeChanged;
+            mappingChanged = new EventHandler<EventArgs>(new FormatMapCache.SettingsChangedHandler(this).Invoke);
+            formatMap.ClassificationFormatMappingChanged += mappingChanged;
+            settingsChanged = reader.SubscribeToChanges(new Action<SettingsUpdate>(new FormatMapCache.UnifiedSettingsChangedHandler(this).Invoke), Policy.LightSetting, Policy.DarkSetting);
+        }
 
         /// <summary>
         /// Unhook all three sources so a closed view's controller no longer reacts to theme,
