@@ -15,19 +15,13 @@ namespace ThemeFontWeight
         [CompilationArgumentCounts(new int[] { 1, 1 })]
         internal static FSharpResult<EditorFontWeight, string> readWeight(ISettingsReader reader, string moniker)
         {
-            SettingRetrieval<string> value = reader.GetValue<string>(moniker, (SettingReadOptions)3);
+            SettingRetrieval<string> value = reader.GetValue<string>(moniker, SettingReadOptions.RequireValidation);
             if (value.Outcome == SettingRetrievalOutcome.Success)
             {
-                return ThemeFontWeight.Policy.parseWeight(value.Value);
+                return Policy.parseWeight(value.Value);
             }
 
-            string[] obj = new string[6] { "Cannot read '", moniker, "': ", null, null, null };
-            SettingRetrievalOutcome outcome = value.Outcome;
-            SettingRetrievalOutcome settingRetrievalOutcome = outcome;
-            obj[3] = settingRetrievalOutcome.ToString();
-            obj[4] = ". ";
-            obj[5] = value.Message;
-            return FSharpResult<EditorFontWeight, string>.NewError(string.Concat(obj));
+            return FSharpResult<EditorFontWeight, string>.NewError(string.Concat("Cannot read '", moniker, "': ", value.Outcome.ToString(), ". ", value.Message));
         }
 
         /// <summary>
@@ -36,23 +30,21 @@ namespace ThemeFontWeight
         /// </summary>
         internal static FSharpResult<WeightSettings, string> read(ISettingsReader reader)
         {
-            FSharpResult<EditorFontWeight, string> fSharpResult = readWeight(reader, "environment.themeFontWeight.lightTheme");
-            FSharpResult<EditorFontWeight, string> fSharpResult2 = readWeight(reader, "environment.themeFontWeight.darkTheme");
+            FSharpResult<EditorFontWeight, string> light = readWeight(reader, Policy.LightSetting);
+            FSharpResult<EditorFontWeight, string> dark = readWeight(reader, Policy.DarkSetting);
             string errorValue;
-            if (fSharpResult.Tag == FSharpResult<EditorFontWeight, string>.Tags.Error)
+            if (light.Tag == FSharpResult<EditorFontWeight, string>.Tags.Error)
             {
-                errorValue = fSharpResult.ErrorValue;
+                errorValue = light.ErrorValue;
             }
             else
             {
-                if (fSharpResult2.Tag != FSharpResult<EditorFontWeight, string>.Tags.Error)
+                if (dark.Tag != FSharpResult<EditorFontWeight, string>.Tags.Error)
                 {
-                    EditorFontWeight resultValue = fSharpResult.ResultValue;
-                    EditorFontWeight resultValue2 = fSharpResult2.ResultValue;
-                    return FSharpResult<WeightSettings, string>.NewOk(new WeightSettings(resultValue, resultValue2));
+                    return FSharpResult<WeightSettings, string>.NewOk(new WeightSettings(light.ResultValue, dark.ResultValue));
                 }
 
-                errorValue = fSharpResult2.ErrorValue;
+                errorValue = dark.ErrorValue;
             }
 
             return FSharpResult<WeightSettings, string>.NewError(errorValue);
