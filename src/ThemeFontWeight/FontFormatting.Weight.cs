@@ -18,11 +18,10 @@ namespace ThemeFontWeight
         [CompilationArgumentCounts(new int[] { 1, 1 })]
         public static FontWeight relativeWeight(FontWeight selected, FontWeight original)
         {
-            int num = original.ToOpenTypeWeight() + selected.ToOpenTypeWeight();
-            int num2 = num - FontWeights.Normal.ToOpenTypeWeight();
-            int num3 = ((100 < num2) ? num2 : 100);
-            int num4 = ((900 < num3) ? 900 : num3);
-            return FontWeight.FromOpenTypeWeight(num4);
+            int shifted = original.ToOpenTypeWeight() + selected.ToOpenTypeWeight() - FontWeights.Normal.ToOpenTypeWeight();
+            int raised = ((FontWeights.Thin.ToOpenTypeWeight() < shifted) ? shifted : FontWeights.Thin.ToOpenTypeWeight());
+            int clamped = ((FontWeights.Black.ToOpenTypeWeight() < raised) ? FontWeights.Black.ToOpenTypeWeight() : raised);
+            return FontWeight.FromOpenTypeWeight(clamped);
         }
 
         /// <summary>
