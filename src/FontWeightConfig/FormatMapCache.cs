@@ -59,56 +59,51 @@ namespace FontWeightConfig
                 }
 
                 TextFormattingRunProperties explicitTextProperties = @this.formatMap.GetExplicitTextProperties(classification);
-                FormatBaseline formatBaseline = null;
-                TextFormattingRunProperties textFormattingRunProperties;
-                FormatBaseline formatBaseline2;
+                FormatBaseline baseline;
                 // A known classification already carries this controller's last applied format, so
                 // the original look must be recovered from it first.
-                if (@this.classificationBaselines.TryGetValue(classification, out formatBaseline))
+                if (@this.classificationBaselines.TryGetValue(classification, out baseline))
                 {
                     // Removes the weight this controller applied earlier and keeps any other
                     // change made since, so the shift is never stacked onto its own output.
-                    textFormattingRunProperties = FontFormatting.restoreOwnedWeight(formatBaseline.OriginalFormat, formatBaseline.AppliedFormat, explicitTextProperties);
+                    TextFormattingRunProperties restored = FontFormatting.restoreOwnedWeight(baseline.OriginalFormat, baseline.AppliedFormat, explicitTextProperties);
                     // The effective format is rebuilt only when typeface or bold is set
                     // explicitly; otherwise the earlier effective format is kept.
-                    if (!textFormattingRunProperties.TypefaceEmpty || !textFormattingRunProperties.BoldEmpty)
+                    if (!restored.TypefaceEmpty || !restored.BoldEmpty)
                     {
                         // With no explicit typeface, the default classification's original
                         // typeface stands in.
-                        Typeface typeface2 = (textFormattingRunProperties.TypefaceEmpty ? @this.baselineDefault.OriginalFormat.Typeface : textFormattingRunProperties.Typeface);
+                        Typeface typeface = (restored.TypefaceEmpty ? @this.baselineDefault.OriginalFormat.Typeface : restored.Typeface);
                         // An explicit bold flag wins over the typeface's own weight: true gives
                         // Bold, false gives Normal.
-                        FontWeight fontWeight = (textFormattingRunProperties.BoldEmpty ? typeface2.Weight : (textFormattingRunProperties.Bold ? FontWeights.Bold : FontWeights.Normal));
-                        formatBaseline.EffectiveFormat = textFormattingRunProperties.SetTypeface(new Typeface(typeface2.FontFamily, typeface2.Style, fontWeight, typeface2.Stretch));
+                        FontWeight fontWeight = (restored.BoldEmpty ? typeface.Weight : (restored.Bold ? FontWeights.Bold : FontWeights.Normal));
+                        baseline.EffectiveFormat = restored.SetTypeface(new Typeface(typeface.FontFamily, typeface.Style, fontWeight, typeface.Stretch));
                     }
 
                     // The recovered format becomes the new original, so later passes measure
                     // against the user's current look.
-                    formatBaseline.OriginalFormat = textFormattingRunProperties;
-                    formatBaseline2 = formatBaseline;
+                    baseline.OriginalFormat = restored;
                 }
                 else
                 {
                     // The first sighting records the explicit properties as the original and the
                     // merged properties as the effective format.
-                    FormatBaseline formatBaseline3 = new FormatBaseline(explicitTextProperties, @this.formatMap.GetTextProperties(classification));
-                    @this.classificationBaselines.Add(classification, formatBaseline3);
-                    formatBaseline2 = formatBaseline3;
+                    baseline = new FormatBaseline(explicitTextProperties, @this.formatMap.GetTextProperties(classification));
+                    @this.classificationBaselines.Add(classification, baseline);
                 }
 
-                FormatBaseline formatBaseline4 = formatBaseline2;
-                textFormattingRunProperties = FontFormatting.shiftClassification(weight, formatBaseline4.EffectiveFormat, formatBaseline4.OriginalFormat);
+                TextFormattingRunProperties shifted = FontFormatting.shiftClassification(weight, baseline.EffectiveFormat, baseline.OriginalFormat);
                 // The applied format is stored even when nothing is returned, so the next pass can
                 // still undo it.
-                formatBaseline4.AppliedFormat = textFormattingRunProperties;
+                baseline.AppliedFormat = shifted;
                 // When the result matches what the map already holds in typeface and bold, None is
                 // returned and the map is left alone.
-                if (FontFormatting.sameWeightFormat(explicitTextProperties, textFormattingRunProperties))
+                if (FontFormatting.sameWeightFormat(explicitTextProperties, shifted))
                 {
                     return null;
                 }
 
-                return FSharpOption<Tuple<IClassificationType, TextFormattingRunProperties>>.Some(new Tuple<IClassificationType, TextFormattingRunProperties>(classification, textFormattingRunProperties));
+                return FSharpOption<Tuple<IClassificationType, TextFormattingRunProperties>>.Some(new Tuple<IClassificationType, TextFormattingRunProperties>(classification, shifted));
             }
         }
 
