@@ -190,7 +190,7 @@ namespace FontWeightConfig
                 this.@this = @this;
             }
 
-            internal void Invoke(ThemeChangedEventArgs _arg1)
+            internal void Invoke(ThemeChangedEventArgs e)
             {
                 @this.requestApply();
             }
@@ -210,7 +210,7 @@ namespace FontWeightConfig
                 this.@this = @this;
             }
 
-            internal void Invoke(object _arg3, EventArgs _arg2)
+            internal void Invoke(object sender, EventArgs e)
             {
                 // Changes raised while this controller is applying its own formats come back
                 // through this event; skipping them avoids an endless reapply loop.
@@ -235,7 +235,7 @@ namespace FontWeightConfig
                 this.@this = @this;
             }
 
-            internal void Invoke(SettingsUpdate _arg4)
+            internal void Invoke(SettingsUpdate update)
             {
                 @this.requestApply();
             }
@@ -519,7 +519,7 @@ namespace FontWeightConfig
             /// <summary>
             /// Disposing the controller when the view closes removes its subscriptions.
             /// </summary>
-            public override Microsoft.FSharp.Core.Unit Invoke(EventArgs _arg5)
+            public override Microsoft.FSharp.Core.Unit Invoke(EventArgs e)
             {
                 ((IDisposable)controller).Dispose();
                 return null;

@@ -70,20 +70,19 @@ namespace ThemeFontWeight
     public static FSharpResult<EditorFontWeight, string> parseWeight(string value) {
       // TryFind returns the first pair whose name equals value; a null value matches nothing,
       // since every listed name is non-null.
-      FSharpOption<System.Tuple<string, EditorFontWeight>> _arg = ListModule.TryFind(
+      FSharpOption<System.Tuple<string, EditorFontWeight>> match = ListModule.TryFind(
         new Policy.WeightNameMatcher(value),
         Policy.weights);
       
       // An F# None option is represented as null, so a null here means no name matched.
-      if (_arg == null)
+      if (match == null)
       {
         return FSharpResult<EditorFontWeight, string>.NewError(
           $"Unsupported font weight '{value}'.");
       }
       else
       {
-        FSharpOption<System.Tuple<string, EditorFontWeight>> x = _arg;
-        return FSharpResult<EditorFontWeight, string>.NewOk(x.Value.Item2);
+        return FSharpResult<EditorFontWeight, string>.NewOk(match.Value.Item2);
       }
     }
 
