@@ -50,15 +50,12 @@ namespace ThemeFontWeight
 
         public int CompareTo(WeightSettings obj)
         {
-            if ((object)obj == null)
+            if (obj == null)
             {
                 return 1;
             }
 
-            int num;
-            EditorFontWeight editorFontWeight = LightWeight;
-            EditorFontWeight editorFontWeight2 = obj.LightWeight;
-            num = ((editorFontWeight > editorFontWeight2) ? 1 : 0) - ((editorFontWeight < editorFontWeight2) ? 1 : 0);
+            int num = ((LightWeight > obj.LightWeight) ? 1 : 0) - ((LightWeight < obj.LightWeight) ? 1 : 0);
             if (num < 0)
             {
                 return num;
@@ -69,9 +66,7 @@ namespace ThemeFontWeight
                 return num;
             }
 
-            editorFontWeight = DarkWeight;
-            editorFontWeight2 = obj.DarkWeight;
-            return ((editorFontWeight > editorFontWeight2) ? 1 : 0) - ((editorFontWeight < editorFontWeight2) ? 1 : 0);
+            return ((DarkWeight > obj.DarkWeight) ? 1 : 0) - ((DarkWeight < obj.DarkWeight) ? 1 : 0);
         }
 
         public int CompareTo(object obj)
@@ -82,15 +77,12 @@ namespace ThemeFontWeight
         public int CompareTo(object obj, IComparer comp)
         {
             WeightSettings weightSettings = (WeightSettings)obj;
-            if ((object)weightSettings == null)
+            if (weightSettings == null)
             {
                 return 1;
             }
 
-            int num;
-            EditorFontWeight editorFontWeight = LightWeight;
-            EditorFontWeight editorFontWeight2 = weightSettings.LightWeight;
-            num = ((editorFontWeight > editorFontWeight2) ? 1 : 0) - ((editorFontWeight < editorFontWeight2) ? 1 : 0);
+            int num = ((LightWeight > weightSettings.LightWeight) ? 1 : 0) - ((LightWeight < weightSettings.LightWeight) ? 1 : 0);
             if (num < 0)
             {
                 return num;
@@ -101,9 +93,7 @@ namespace ThemeFontWeight
                 return num;
             }
 
-            editorFontWeight = DarkWeight;
-            editorFontWeight2 = weightSettings.DarkWeight;
-            return ((editorFontWeight > editorFontWeight2) ? 1 : 0) - ((editorFontWeight < editorFontWeight2) ? 1 : 0);
+            return ((DarkWeight > weightSettings.DarkWeight) ? 1 : 0) - ((DarkWeight < weightSettings.DarkWeight) ? 1 : 0);
         }
 
         public int GetHashCode(IEqualityComparer comp)
@@ -120,7 +110,7 @@ namespace ThemeFontWeight
 
         public bool Equals(WeightSettings obj, IEqualityComparer comp)
         {
-            if ((object)obj != null)
+            if (obj != null)
             {
                 if (LightWeight == obj.LightWeight)
                 {
@@ -135,11 +125,10 @@ namespace ThemeFontWeight
 
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            WeightSettings weightSettings = this;
-            WeightSettings weightSettings2 = obj as WeightSettings;
-            if (weightSettings2 != null)
+            WeightSettings weightSettings = obj as WeightSettings;
+            if (weightSettings != null)
             {
-                return weightSettings.Equals(weightSettings2, comp);
+                return Equals(weightSettings, comp);
             }
 
             return false;
@@ -147,7 +136,7 @@ namespace ThemeFontWeight
 
         public bool Equals(WeightSettings obj)
         {
-            if ((object)obj != null)
+            if (obj != null)
             {
                 if (LightWeight == obj.LightWeight)
                 {
